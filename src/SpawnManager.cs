@@ -124,6 +124,7 @@ public class SpawnManager : Singleton<SpawnManager>
 
         // The target is built from the number of truly lost items only; the decoys do not count.
         Singleton<LevelManager>.Instance.SetScoreLevel(totalNpcSpawnedWithLf);
+        Singleton<LevelManager>.Instance.lfChest.InvokeChangeList();
     }
 
     public NPC SpawnRandomNPC(Vector3 center)
