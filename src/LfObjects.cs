@@ -53,18 +53,18 @@ public class LfObjects : MonoBehaviour
     }
 
     /// <summary>
-    /// An item whose owner is in the scene was reported lost, so picking it costs pointLosed; any
-    /// other item earns pointGained.
+    /// An item whose owner is in the scene was reported lost, so picking it earns pointGained; any
+    /// other item costs pointLosed.
     /// </summary>
     public int OnCalculatePoint()
     {
         if (hasOwnerSpawned)
         {
-            return pointLosed;
+            return pointGained;
         }
         else
         {
-            return pointGained;
+            return pointLosed;
         }
     }
 

@@ -89,7 +89,7 @@ public class NPC : MonoBehaviour
 
     /// <summary>
     /// This instantiates a copy and leaves lfObjects as it is. The copy counts as unowned, so
-    /// picking it scores points.
+    /// picking it costs points.
     /// </summary>
     public void ChooseRandomLfObject()
     {
