@@ -81,9 +81,8 @@ public class GameTests
         Assert.Equal(lost, UnityEngine.Object.FindObjectsOfType<NPC>().Count(n => !string.IsNullOrEmpty(n.objectLostName)));
         Assert.InRange(items.Count - lost, lost, lost + 3);
         Assert.Equal((lost - 1) * 10, Level.scoreLevel[1]);
-        Assert.All(items, i => Assert.Equal(i.sprite, i.uiItem.GetComponent<Image>().sprite));
-        Assert.All(items, i => Assert.Equal("Checkmark", i.uiItem.checkmarkImage.sprite.name));
-        Assert.All(items, i => Assert.Equal("event:/UI/Gameplay/UI_Game_Check", i.uiItem.sound));
+        Assert.All(items, i => Assert.Equal((i.sprite, "Checkmark", "event:/UI/Gameplay/UI_Game_Check"),
+            (i.uiItem.GetComponent<Image>().sprite, i.uiItem.checkmarkImage.sprite.name, i.uiItem.sound)));
     }
 
     [Fact]
