@@ -190,20 +190,7 @@ namespace UnityEngine
             copy.transform.localPosition = position ?? source.transform.localPosition;
             foreach (KeyValuePair<Object, Object> pair in map.Where(p => p.Key is Component && !(p.Key is Transform)))
             {
-                for (Type type = pair.Key.GetType(); type != typeof(Component); type = type.BaseType)
-                {
-                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (field.IsPublic || field.IsDefined(typeof(SerializeField)))
-                        {
-                            object value = field.GetValue(pair.Key);
-                            if (IsSerialized(value))
-                            {
-                                field.SetValue(pair.Value, CopyValue(value, map));
-                            }
-                        }
-                    }
-                }
+                CopyFields(pair.Key, pair.Value, map);
             }
             if (World.playing)
             {
@@ -227,6 +214,23 @@ namespace UnityEngine
                 CloneTree(child.gameObject, map).transform.SetParent(copy.transform);
             }
             return copy;
+        }
+
+        // Copies the public and [SerializeField] fields that Unity serializes; runtime state stays as constructed.
+        private static void CopyFields(Object source, Object copy, Dictionary<Object, Object> map)
+        {
+            for (Type type = source.GetType(); type != typeof(Component); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                             .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                {
+                    object value = field.GetValue(source);
+                    if (IsSerialized(value))
+                    {
+                        field.SetValue(copy, CopyValue(value, map));
+                    }
+                }
+            }
         }
 
         private static bool IsSerialized(object value)
