@@ -491,7 +491,9 @@ namespace UnityEngine
 
         public static Vector3 zero => new Vector3(0, 0, 0);
 
-        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+        public float magnitude => MathF.Sqrt(Dot(this, this));
+
+        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
@@ -678,8 +680,8 @@ namespace UnityEngine
             foreach (Collider collider in Object.FindObjectsOfType<Collider>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
             {
                 Vector3 toCenter = collider.transform.position - ray.origin;
-                float along = toCenter.x * ray.direction.x + toCenter.y * ray.direction.y + toCenter.z * ray.direction.z;
-                float missSquared = toCenter.magnitude * toCenter.magnitude - along * along;
+                float along = Vector3.Dot(toCenter, ray.direction);
+                float missSquared = Vector3.Dot(toCenter, toCenter) - along * along;
                 float radiusSquared = collider.radius * collider.radius;
                 float distance = along - MathF.Sqrt(Math.Max(0, radiusSquared - missSquared));
                 if (missSquared <= radiusSquared && distance >= 0 && distance <= maxDistance)
