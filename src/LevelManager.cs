@@ -193,7 +193,7 @@ public class LevelManager : Singleton<LevelManager>
             }
             actualTurn += 1;
     
-            _timerLeft = timerPhases[(int)actualTurn];
+            SetTimer();
 
             timerBar.SetTextSeconds(Mathf.RoundToInt(_timerLeft));
             InvokeChangePhase();

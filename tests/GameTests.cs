@@ -107,7 +107,7 @@ public class GameTests
         Assert.Equal("20", _scene.timerText.text);
         UI_BannerCharacter.SOpenBanner();
         _scene.Wait(20.1f);
-        Assert.Equal(("Start", "30", false), (_scene.phaseText.text, _scene.timerText.text, _scene.bannerPanel.activeSelf));
+        Assert.Equal(("Start", "29", false), (_scene.phaseText.text, _scene.timerText.text, _scene.bannerPanel.activeSelf));
         _scene.Wait(30);
         Assert.Equal("End", _scene.phaseText.text);
         _scene.Wait(15);
