@@ -25,6 +25,12 @@ public class SoundCreateInstance : MonoBehaviour
     private void Update()
     {
     }
+
+    private void OnDestroy()
+    {
+        music.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        music.release();
+    }
     
     public void SetStopMusic()
     {

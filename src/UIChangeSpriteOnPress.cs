@@ -108,6 +108,11 @@ public class UIChangeSpriteOnPress : MonoBehaviour, IPointerDownHandler, IPointe
         buttonSound.start();
     }
 
+    private void OnDestroy()
+    {
+        buttonSound.release();
+    }
+
     /// <summary>
     /// The bus is fetched again each time, so this works even if Start has not run yet.
     /// </summary>

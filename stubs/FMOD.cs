@@ -32,6 +32,14 @@ namespace FMOD.Studio
             }
         }
 
+        public void release()
+        {
+            if (path != null)
+            {
+                Console.WriteLine($"FMOD release {path}");
+            }
+        }
+
         public void setParameterByName(string name, float value)
         {
             if (parameters != null)
