@@ -181,7 +181,7 @@ public class LevelManager : Singleton<LevelManager>
     public void NextPhase()
     {
         // No phase can advance from None; something has to move actualTurn off None first.
-        if((int)actualTurn != 0)
+        if(actualTurn != TurnPhase.None)
         {
             // After End, Calc has no timer; it starts scoring instead of looking up timerPhases.
             if (actualTurn == TurnPhase.End)
