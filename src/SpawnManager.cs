@@ -47,8 +47,8 @@ public class SpawnManager : Singleton<SpawnManager>
         {
             if (actualLevel < stopIncreaseDifficultLevel)
             {
-                // Random.Range with ints excludes the upper bound, so this gives actualLevel only;
-                // for example, level 3 gives 3.
+                // Random.Range with ints excludes the upper bound, so this gives actualLevel or
+                // actualLevel + 1; for example, level 3 gives 3 or 4.
                 spawnValue = UnityEngine.Random.Range(actualLevel, actualLevel + 2);
             }
             else
@@ -64,16 +64,16 @@ public class SpawnManager : Singleton<SpawnManager>
             }
             else
             {
-                // Integer division runs before the float conversion, so tmp is always whole and
-                // the Random.Range branch is never reached. For example, 5 gives 2.
-                float tmp = spawnValue / 2;
-                if (tmp % 1 == 0)
+                // Integer division runs before the float conversion, so halfSpawnValue is always whole
+                // and the Random.Range branch is never reached. For example, 5 gives 2.
+                float halfSpawnValue = spawnValue / 2;
+                if (halfSpawnValue % 1 == 0)
                 {
-                    totalNpcWithLf = (int)tmp;
+                    totalNpcWithLf = (int)halfSpawnValue;
                 }
                 else
                 {
-                    totalNpcWithLf = UnityEngine.Random.Range(Mathf.FloorToInt(tmp), Mathf.CeilToInt(tmp));
+                    totalNpcWithLf = UnityEngine.Random.Range(Mathf.FloorToInt(halfSpawnValue), Mathf.CeilToInt(halfSpawnValue));
 
                 }
             }
