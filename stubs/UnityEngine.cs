@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace Unity.Collections.LowLevel.Unsafe
-{
-    // CameraController names this namespace and uses nothing from it.
-    internal static class UnsafeUtility
-    {
-    }
-}
-
 namespace UnityEngine
 {
     // ------------------------------------------------------------- HOST
